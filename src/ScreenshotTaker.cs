@@ -1,0 +1,12 @@
+using UnityEngine;
+using Sirenix.OdinInspector;
+using System;
+
+public class ScreenshotTaker : MonoBehaviour
+{
+   [Button]
+   public void MakeScreenshot()
+   {
+      ScreenCapture.CaptureScreenshot($"screenshot_{DateTime.Now.Second}{DateTime.Now.Millisecond}.png");
+   }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Money is 0, so an unassigned cost type reads as Money.
+/// </summary>
+public enum UpgradeCostType
+{
+    Money,
+    Level,
+    Other
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Holds no data, so a handler learns only that the event fired.
+/// </summary>
+public class ZoomButtonClickEventArgs : System.EventArgs
+{
+    public ZoomButtonClickEventArgs()
+    { 
+    }
+}
