@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dreamteck.Splines;
 using Boosters;
 using Facebook.Unity;
 using Game.Advertisement;
@@ -11,7 +10,6 @@ using UI;
 using UI.ListItems;
 using UI.Views;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utilities;
 using Utilities.Patterns;
@@ -580,7 +578,7 @@ public class GameController : MonoBehaviour
 
         SetUpgradeLevel(type, currentLevels[type]);
 
-        if (upgrade.costType == CostType.Currency)
+        if (upgrade.costType == UpgradeCostType.Money)
         {
             MoneyTransaction(MoneyTransactionType.UpgradeExpense, -cost);
         }

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Sirenix.OdinInspector;
 using NotificationSamples;
-using Unity.Notifications.Android;
 using System.Collections.Generic;
 
 /// <summary>

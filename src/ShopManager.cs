@@ -3,7 +3,6 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
-using UI.Popups;
 using Utilities;
 
 public class ShopManager : MonoBehaviour, IStoreListener
