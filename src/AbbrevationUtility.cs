@@ -24,10 +24,10 @@ public static class AbbrevationUtility
         }
 
         // The money counters' form rounds down, so a counter never shows more money than there is:
-        // 1999 is "1.99K" there and "2K" elsewhere.
+        // 1999 is "1.99K" there and "2K" elsewhere. The inner rounding drops float noise first.
         if (money)
         {
-            value = Math.Floor(value * 100) / 100;
+            value = Math.Floor(Math.Round(value * 100, 3)) / 100;
         }
 
         var suffix = tier < suffixes.Length

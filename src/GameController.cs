@@ -685,7 +685,7 @@ public class GameController : MonoBehaviour
                     break;
             }
 
-            if (type == UpgradeType.GrassCost ||
+            if (type == UpgradeType.SpeedGrow ||
                 type == UpgradeType.SpeedGrow2 || type == UpgradeType.SpeedGrow3 || type == UpgradeType.SpeedGrow4
             )
             {
