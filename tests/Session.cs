@@ -32,6 +32,13 @@ public class Session
         foreach (var line in lines) player.Execute(line);
     }
 
+    /// <summary>Lets the game run a second at a time until the condition holds.</summary>
+    public void WaitFor(Func<bool> condition, int seconds = 120)
+    {
+        for (int i = 0; i < seconds && !condition(); i++) Run("wait 1");
+        Assert.True(condition());
+    }
+
     public List<string> Screen() => Host.Describe();
     public bool Shows(string line) => Screen().Contains(line);
     public static bool Printed(string text) => Host.Output.Any(l => l.Contains(text));
