@@ -88,6 +88,8 @@ public class LevelController : MonoBehaviour
             // costs, level 10 shows the max-level text.
             if (currentLevel < LevelData.cost.Count)
             {
+                // A new field restarts the levels, so the max level of the last one no longer holds.
+                maxLevel = false;
                 // Progress restarts at zero on every level change; the saved value is only
                 // reapplied in Init.
                 CurrentValue = 0;

@@ -225,6 +225,20 @@ public class CoreJobTests
     }
 
     [Fact]
+    public void ANewFieldAfterTheMaxLevelStartsItsLevelsAgain()
+    {
+        var game = new Session(cheats: true);
+        game.Run(Enumerable.Repeat("click CheatLevel", 6).ToArray());
+        Assert.True(game.Shows("text LevelLabel: Max level"));
+
+        game.Run("click CheatFieldUp");
+        game.Swipe(-4, 0, 4, 0);
+
+        Assert.True(game.Shows("text LevelLabel: Level 1"));
+        Assert.True(game.Shows("image LevelBar fill 0.16"));
+    }
+
+    [Fact]
     public void OnTheLastFieldTheNewFieldButtonShowsComingSoonAndChangesNothing()
     {
         var game = new Session(setup: () =>
