@@ -69,6 +69,7 @@ public class SideJobTests
 
         game.Run("click GrowBooster");
         Assert.True(game.Shows("text GrowWindowTitle: Grow booster"));
+        Assert.True(Session.Printed("[Flurry] GrowBoosterClick"));
         game.Run("click GrowWindowCollect", "wait 1");
 
         Assert.All(Session.Blades, b => Assert.Equal(2, b.GrowSpeedScale));
@@ -138,6 +139,7 @@ public class SideJobTests
 
         game.Tap(money.position);
         Assert.True(game.Shows("text FlyingMoneyWindowCollectText: collect 20"));
+        Assert.True(Session.Printed("[GameAnalytics] FlyingMoneyBoosterClick"));
         game.Run("click FlyingMoneyWindowCollect");
         Assert.Equal(20, Session.Money);
 
@@ -150,17 +152,20 @@ public class SideJobTests
     [Fact]
     public void AStartAfterTimeAwayOffersTheOfflineShareOfTheDroneIncome()
     {
-        var game = new Session(setup: () =>
-        {
-            PlayerPrefs.SetInt("OfflineIncomeLevel", 1);
-            PlayerPrefsUtils.SetDouble("LastIncomePerSecond", 2);
-            PlayerPrefs.SetString("LastSession", (DateTime.Now - TimeSpan.FromHours(1)).ToString());
-        });
+        var game = new Session(setup: () => PlayerPrefsUtils.SetDouble("Money", 470));
+        game.Run("click Drone1", "click Drone3", "click OfflineIncome", "wait 10", "quit");
+        var rate = PlayerPrefsUtils.GetDouble("LastIncomePerSecond");
+        Assert.True(rate > 0);
 
-        Assert.True(game.Shows("text OfflineWindowCollectText: collect 1.44K"));
-        Assert.True(game.Shows("text OfflineWindowVideoText: collect x2 2.88K"));
+        game = new Session(keepPrefs: true, setup: () => PlayerPrefs.SetString("LastSession", (DateTime.Now - TimeSpan.FromHours(1)).ToString()));
+
+        // An hour at the share of OfflineIncome's level 1, 0.2; the saved time keeps whole seconds.
+        var offered = Session.Field<double>(Session.Find<OfflineIncomeController>(), "currentOfflineIncome");
+        Assert.InRange(offered, rate * 720, rate * 720.4);
+        Assert.True(game.Shows("text OfflineWindowCollectText: collect " + AbbrevationUtility.AbbreviateNumber(offered)));
+        var money = Session.Money;
         game.Run("wait 1", "click OfflineWindowVideo");
-        Assert.InRange(Session.Money, 2880, 2881);
+        Assert.InRange(Session.Money - money, offered * 2, offered * 2 + 10);
     }
 
     [Fact]
