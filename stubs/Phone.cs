@@ -29,8 +29,8 @@ namespace NotificationSamples
 {
     public struct GameNotificationChannel
     {
-        public string Id, Name, Description;
-        public GameNotificationChannel(string id, string name, string description) => (Id, Name, Description) = (id, name, description);
+        public string Name;
+        public GameNotificationChannel(string id, string name, string description) => Name = name;
     }
 
     public interface IGameNotification

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's object model (Object, GameObject, Component, Behaviour, MonoBehaviour,
-// ScriptableObject, Transform, RectTransform). A plain engine without a renderer: Host runs the loop.
+// ScriptableObject, Transform, RectTransform). Host runs the loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -110,14 +110,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         internal bool awoken, started;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Host.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
@@ -156,11 +154,10 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => parent is null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 

@@ -19,12 +19,11 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
+        public Vector3 normal;
     }
 
     public class Collision
@@ -150,9 +149,8 @@ namespace UnityEngine
                 }
                 if (entered)
                 {
-                    var point = other.Closest(own.WorldCenter);
-                    Host.SendToBody(own, "OnCollisionEnter", new Collision { collider = other, contacts = new[] { new ContactPoint { point = point, normal = hit.normal } } });
-                    Host.SendToBody(other, "OnCollisionEnter", new Collision { collider = own, contacts = new[] { new ContactPoint { point = point, normal = -hit.normal } } });
+                    Host.SendToBody(own, "OnCollisionEnter", new Collision { collider = other, contacts = new[] { new ContactPoint { normal = hit.normal } } });
+                    Host.SendToBody(other, "OnCollisionEnter", new Collision { collider = own, contacts = new[] { new ContactPoint { normal = -hit.normal } } });
                 }
             }
             touching.Clear();
@@ -203,7 +201,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public float aspect => (float)Screen.width / Screen.height;
         public static Camera main => Host.All<Camera>().FirstOrDefault(c => c.tag == "MainCamera");

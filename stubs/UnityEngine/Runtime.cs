@@ -15,12 +15,9 @@ namespace UnityEngine
         internal static bool inFixedStep;
         public static float time => inFixedStep ? fixedTimeValue : frameTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float fixedTime => fixedTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
     }
 
@@ -78,10 +75,8 @@ namespace UnityEngine
         internal static string path;
 
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) => values.Remove(key);
@@ -90,7 +85,7 @@ namespace UnityEngine
         public static void Save()
         {
             if (path == null) return;
-            File.WriteAllLines(path, values.Select(p => string.Join("\t", p.Value switch { int => "i", float => "f", _ => "s" },
+            File.WriteAllLines(path, values.Select(p => string.Join("\t", p.Value is int ? "i" : "s",
                 Uri.EscapeDataString(p.Key), Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture)))));
         }
 
@@ -102,12 +97,7 @@ namespace UnityEngine
             foreach (var parts in File.ReadAllLines(file).Select(l => l.Split('\t')).Where(p => p.Length == 3))
             {
                 var text = Uri.UnescapeDataString(parts[2]);
-                values[Uri.UnescapeDataString(parts[1])] = parts[0] switch
-                {
-                    "i" => int.Parse(text, CultureInfo.InvariantCulture),
-                    "f" => float.Parse(text, CultureInfo.InvariantCulture),
-                    _ => text
-                };
+                values[Uri.UnescapeDataString(parts[1])] = parts[0] == "i" ? int.Parse(text, CultureInfo.InvariantCulture) : text;
             }
         }
     }
@@ -117,11 +107,7 @@ namespace UnityEngine
         public static void Log(object message) => Host.Print(Convert.ToString(message, CultureInfo.InvariantCulture));
         public static void LogWarning(object message) => Host.Print("[Warning] " + message);
 
-        public static void LogError(object message)
-        {
-            Host.Errors++;
-            Host.Print("[Error] " + message);
-        }
+        public static void LogError(object message) => Host.Print("[Error] " + message);
 
         public static void LogException(Exception exception) => LogError(exception);
     }
