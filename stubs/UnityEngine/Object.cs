@@ -332,10 +332,6 @@ namespace UnityEngine
                     var copy = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in list) copy.Add(CopyValue(item, map));
                     return copy;
-                case Array array:
-                    var arrayCopy = Array.CreateInstance(array.GetType().GetElementType()!, array.Length);
-                    for (int i = 0; i < array.Length; i++) arrayCopy.SetValue(CopyValue(array.GetValue(i), map), i);
-                    return arrayCopy;
             }
             var type = value.GetType();
             if (type.IsValueType || !type.IsSerializable || type.Namespace?.StartsWith("System") == true) return value;

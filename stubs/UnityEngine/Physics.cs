@@ -43,7 +43,6 @@ namespace UnityEngine
         /// <summary>The point of this collider nearest to the given one (the point itself when inside).</summary>
         internal abstract Vector3 Closest(Vector3 point);
         internal abstract float Radius { get; }
-        internal bool Contains(Vector3 point) => (Closest(point) - point).sqrMagnitude < 1e-8f;
     }
 
     public class SphereCollider : Collider
