@@ -63,7 +63,9 @@ public class Player
                     if (!Host.PressButton(words[1], string.Join(" ", words.Skip(2)))) Host.Print($"no inspector button \"{string.Join(" ", words.Skip(2))}\" on {words[1]}");
                     break;
                 case "inspect":
-                    Host.Inspect(words[1]).ForEach(Host.Print);
+                    var fields = Host.Inspect(words[1]);
+                    if (fields.Count == 0) Host.Print($"nothing named {words[1]} is in the scene or its assets");
+                    fields.ForEach(Host.Print);
                     break;
                 case "quit":
                     Host.Quit();
