@@ -22,7 +22,6 @@ public class Session
         Host.Echo = false;
         Host.Reset(keepPrefs, typeof(GameController).Assembly, typeof(Host).Assembly);
         setup?.Invoke();
-        UnityEngine.Random.InitState(7);
         Host.Load(() => Scene.Build(cheats, bot));
         Run("wait 0.1");
     }

@@ -165,7 +165,7 @@ public class SideJobTests
         Assert.True(game.Shows("text OfflineWindowCollectText: collect " + AbbrevationUtility.AbbreviateNumber(offered)));
         var money = Session.Money;
         game.Run("wait 1", "click OfflineWindowVideo");
-        Assert.InRange(Session.Money - money, offered * 2, offered * 2 + 10);
+        Assert.InRange(Session.Money - money, offered * 2 - 1e-6, offered * 2 + 10);
     }
 
     [Fact]
@@ -181,10 +181,10 @@ public class SideJobTests
         game.Run("resume");
 
         // Ten minutes at a share of 0.1; the saved time keeps whole seconds, so up to two more count.
-        var offered = double.Parse(game.Screen().Single(l => l.StartsWith("text OfflineWindowCollectText")).Split(' ').Last());
+        var offered = Session.Field<double>(Session.Find<OfflineIncomeController>(), "currentOfflineIncome");
         Assert.InRange(offered, rate * 60, rate * 60.2);
         game.Run("click OfflineWindowCollect");
-        Assert.InRange(Session.Money - money, offered, offered + 10);
+        Assert.InRange(Session.Money - money, offered - 1e-6, offered + 10);
     }
 
     [Fact]

@@ -114,8 +114,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new();
-        public static void InitState(int seed) => random = new System.Random(seed);
+        private static readonly System.Random random = new();
         public static float value => (float)random.NextDouble();
         public static float Range(float min, float max) => min + value * (max - min);
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
