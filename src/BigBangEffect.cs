@@ -41,7 +41,7 @@ public class BigBangEffect : BonusEffect
         // the first half and the sphere during the second.
         if (procentOfTime <= fullLineTime) {
             linesColliders.ForEach(x => {
-                x.localScale = x.localScale.SetX(Mathf.Lerp(0, linesSize, changeSizeCurve.Evaluate(procentOfTime / (1 - fullLineTime))));
+                x.localScale = x.localScale.SetX(Mathf.Lerp(0, linesSize, changeSizeCurve.Evaluate(procentOfTime / fullLineTime)));
             });
         } else {
             // The third particle system starts together with the sphere phase.

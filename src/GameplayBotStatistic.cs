@@ -90,10 +90,9 @@ public class GameplayBotStatistic : ScriptableObject
 			// to 0.
 			double cost = data.cost[Mathf.Max(0, level)];
 
-			// Step between this cost and the one two entries back; levels 0 and 1 use 0 as the
-			// base.
-			double delta = cost - (level > 1
-				? data.cost[Mathf.Max(0, level - 2)]
+			// Step between this cost and the one before it; level 0 uses 0 as the base.
+			double delta = cost - (level > 0
+				? data.cost[Mathf.Max(0, level - 1)]
 				: 0);
 
 			// Time is relative to the field start; money totals are sums of the running amounts by

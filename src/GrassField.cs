@@ -101,8 +101,9 @@ public class GrassField : MonoBehaviour
 
     public void GenerateNewStage(StageSettings newStageSettings, Grass grassPrefab)
     {
-        // Unsubscribes from the old settings so a previous asset cannot recolour this field.
-        if(currentStageSettings != null && currentStageSettings != newStageSettings)
+        // Unsubscribes from the old settings so a previous asset cannot recolour this field, and the
+        // same settings given again are not subscribed twice.
+        if(currentStageSettings != null)
         {
             currentStageSettings.drawSettings.GrassColorChanged -= OnGrassColorUpdated;
             currentStageSettings.drawSettings.ParticleColorChanged -= OnParticlesColorUpdated;
@@ -118,9 +119,9 @@ public class GrassField : MonoBehaviour
     public void GenerateGrass(Grass prefab)
     {
         ClearGrass(true);
-        // Centres the grid, e.g. size 10 with offset 1 starts at -5.5 and puts the first blade at
-        // -5.5.
-        Vector2 worldSize = -Vector2.Scale((Vector2)size + Vector2.one, offset) / 2;
+        // Centres the grid, e.g. size 10 with offset 1 puts the first blade at -4.5 and the last at
+        // 4.5.
+        Vector2 worldSize = -Vector2.Scale((Vector2)size - Vector2.one, offset) / 2;
 
         for (int x = 0; x < size.x; x++)
         {

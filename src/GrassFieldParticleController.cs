@@ -57,10 +57,13 @@ public class GrassFieldParticleController : MonoSingleton<GrassFieldParticleCont
         private readonly ParticleSystem particleSystem;
         private readonly Transform transform;
         private ParticleSystem.MainModule main;
+        private readonly ParticleSystem.MinMaxGradient defaultColor;
         public Vector3 Position { get => transform.position; set => transform.position = value; }
         
         public void Emit(int amount)
         {
+            // Restores the start colour that an earlier coloured emission may have changed.
+            main.startColor = defaultColor;
             particleSystem.Emit(amount);
         }
         
@@ -74,6 +77,7 @@ public class GrassFieldParticleController : MonoSingleton<GrassFieldParticleCont
         {
             particleSystem = Utilities.ObjectPool.PullOrCreate(particleSystemPrefab);
             main = particleSystem.main;
+            defaultColor = main.startColor;
             transform = particleSystem.transform;
             transform.SetParent(parent);
         }

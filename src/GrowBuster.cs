@@ -125,7 +125,23 @@ public class GrowBuster : MonoBehaviour
         State = StateType.Hide;
 
         if (IsActive && DateTime.TryParse(PlayerPrefs.GetString(saveKey), out startTime))
+        {
+            // Only the start is saved, so the boost resumes as a normal one. Listeners subscribe in
+            // their own Start, so the multiplier goes out a frame later, if the boost still runs.
+            if (!useMultiplier)
+                currentTimeAction = normalTimeAction;
             State = StateType.Active;
+            StartCoroutine(CoroutineUtils.ExecuteAfter(() =>
+            {
+                if (State == StateType.Active)
+                    busterChanged?.Invoke(normalMultiplier);
+            }));
+        }
+    }
+
+    private void OnDestroy()
+    {
+        Ad.GameTimeChanged -= OnGameTimeChanged;
     }
 
     void Update()
@@ -231,6 +247,8 @@ public class GrowBuster : MonoBehaviour
     public void QuietActivateNormal()
     {
         startTime = DateTime.Now;
+        if (!useMultiplier)
+            currentTimeAction = normalTimeAction;
         busterChanged?.Invoke(normalMultiplier);
         State = StateType.Active;
     }

@@ -264,7 +264,8 @@ public class LevelController : MonoBehaviour
     public void RestartLevel(int currentField)
     {
         this.currentField = currentField;
-        
+        // A bar that was full on the old field leaves its button on; the new level starts empty.
+        SetLevelUpButtonState(false);
         CurrentLevel = 0;
     }
 

@@ -7,6 +7,6 @@ public class ScreenshotTaker : MonoBehaviour
    [Button]
    public void MakeScreenshot()
    {
-      ScreenCapture.CaptureScreenshot($"screenshot_{DateTime.Now.Second}{DateTime.Now.Millisecond}.png");
+      ScreenCapture.CaptureScreenshot($"screenshot_{DateTime.Now:yyyyMMddHHmmssfff}.png");
    }
 }

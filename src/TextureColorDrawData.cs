@@ -43,6 +43,10 @@ public class TextureColorDrawData : DrawSettingsData
         {
             // Every distinct pixel becomes one material, so noisy textures create many materials,
             // and any GrassColor result must appear here or the lookup fails.
+            if (mainGrassTexture == null || !mainGrassTexture.isReadable)
+            {
+                return new List<Color> { default };
+            }
             return mainGrassTexture.GetPixels().ToList().Distinct().ToList();
         }
     }

@@ -213,6 +213,8 @@ Utilities.CoroutineUtils.LoopExecute(() =>
 
         try
         {
+            // Set before Show, since the ad may report its close before Show returns.
+            IsInterstitialShow = true;
             interstitialAd.Show();
             if (viewLog) Debug.Log("[YumiSDKAdapter] InterstitialShowed Event");
             InterstitialShowed?.Invoke();
@@ -220,6 +222,7 @@ Utilities.CoroutineUtils.LoopExecute(() =>
         }
         catch
         {
+            IsInterstitialShow = false;
             return false;
         }
     }

@@ -208,7 +208,11 @@ public class CoreJobTests
     [Fact]
     public void ANewFieldAfterTheConfirmWindowResetsMoneyUpgradesDronesAndLevel()
     {
-        var game = new Session(setup: () => PlayerPrefsUtils.SetDouble("Money", 400));
+        var game = new Session(setup: () =>
+        {
+            PlayerPrefsUtils.SetDouble("Money", 400);
+            PlayerPrefsUtils.SetDouble("GlobalLevelValue", 10);
+        });
         game.Run("click Drone1", "click GrassCost", "click Restart");
         Assert.True(game.Shows("text ConfirmTitle: A new field!"));
 
@@ -220,6 +224,7 @@ public class CoreJobTests
         Assert.True(GameObjectNamed("Orchard").activeSelf);
         Assert.False(GameObjectNamed("Meadow").activeSelf);
         Assert.True(game.Shows("text GrassCostInfo: Blade price 1"));
+        Assert.True(game.Shows("button LevelUpButton [off]"));
         game.Swipe(-4, 0, 4, 0);
         Assert.True(game.Shows("text LevelProgress: 16/100"));
     }

@@ -15,14 +15,15 @@ public class Session
     private readonly Player player = new(realTime: false);
 
     /// <summary>Starts the game. keepPrefs starts it again on what the last run saved; setup runs before
-    /// the scene loads, on the saved state.</summary>
-    public Session(bool cheats = false, bool bot = false, bool keepPrefs = false, Action setup = null)
+    /// the scene loads, on the saved state; loaded runs on the loaded scene before its first frame.</summary>
+    public Session(bool cheats = false, bool bot = false, bool keepPrefs = false, Action setup = null, Action loaded = null)
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Host.Echo = false;
         Host.Reset(keepPrefs, typeof(GameController).Assembly, typeof(Host).Assembly);
         setup?.Invoke();
         Host.Load(() => Scene.Build(cheats, bot));
+        loaded?.Invoke();
         Run("wait 0.1");
     }
 

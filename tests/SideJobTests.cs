@@ -44,6 +44,21 @@ public class SideJobTests
     }
 
     [Fact]
+    public void TheBigBangLinesReachTheirFullSizeAtTheEndOfTheirShareOfTheEffect()
+    {
+        var game = new Session();
+        var bonus = Session.Field<List<BonusesController.BonusSettings>>(Session.Find<BonusesController>(), "prefabs")[2].prefab;
+        var prefab = Session.Field<BonusEffect>(bonus, "effectPrefab");
+        Session.SetField(prefab, "fullLineTime", 0.3f);
+
+        var effect = prefab.Show(Vector3.zero);
+        game.Run("wait 0.5");
+
+        // The lines grow over the first 0.45 s of the 1.5 s effect, to 9.
+        Assert.All(Session.Field<List<Transform>>(effect, "linesColliders"), l => Assert.InRange(l.localScale.x, 8.5f, 9));
+    }
+
+    [Fact]
     public void BonusesDropOnlyWhenDueOneAtATimeAndOnlyFromTheirRequiredStage()
     {
         new Session(setup: () => PlayerPrefs.SetInt("RestartLevel", 1));
@@ -79,6 +94,27 @@ public class SideJobTests
         game.Run("quit");
 
         game = new Session(keepPrefs: true);
+        Assert.True(game.Shows("particles Rain playing"));
+        Assert.Contains(game.Screen(), l => l.StartsWith("text GrowTimerText: 00:5"));
+        Assert.All(Session.Blades, b => Assert.Equal(2, b.GrowSpeedScale));
+        game.Run("quit");
+
+        // Without the multiplier option the duration comes from the window's button, which a restart lacks.
+        game = new Session(keepPrefs: true, loaded: () => Session.SetField(Session.Find<GrowBuster>(), "useMultiplier", false));
+        Assert.Contains(game.Screen(), l => l.StartsWith("text GrowTimerText: 00:5"));
+        Assert.All(Session.Blades, b => Assert.Equal(2, b.GrowSpeedScale));
+    }
+
+    [Fact]
+    public void AQuietGrowBoostWithoutTheMultiplierOptionRunsForTheNormalTime()
+    {
+        var game = new Session(setup: TutorialPassed);
+        var booster = Session.Find<GrowBuster>();
+        Session.SetField(booster, "useMultiplier", false);
+
+        booster.QuietActivateNormal();
+        game.Run("wait 1");
+
         Assert.True(game.Shows("particles Rain playing"));
         Assert.Contains(game.Screen(), l => l.StartsWith("text GrowTimerText: 00:5"));
     }
@@ -171,10 +207,16 @@ public class SideJobTests
     [Fact]
     public void AResumeAfterTimeAwayOffersTheOfflineIncomeAndCollectPaysIt()
     {
-        var game = new Session(setup: () => PlayerPrefsUtils.SetDouble("Money", 420));
+        var game = new Session(setup: () =>
+        {
+            PlayerPrefsUtils.SetDouble("Money", 420);
+            PlayerPrefs.SetInt("SpeedGrow2Level", 1);
+        });
         game.Run("click Drone1", "click Drone3", "wait 10", "pause");
         var rate = PlayerPrefsUtils.GetDouble("LastIncomePerSecond");
         Assert.True(rate > 0);
+        // The drones cut clover, the second plant, at ten times the price.
+        Assert.Equal(Session.Find<GameController>().MoneyPerSecondDrone, rate);
         PlayerPrefs.SetString("LastSession", (DateTime.Now - TimeSpan.FromMinutes(10)).ToString());
         var money = Session.Money;
 
