@@ -756,7 +756,7 @@ public class GameController : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        LastIncomePerSecond = field.CutsFromDronesPerSecond * CostPerGrass;
+        LastIncomePerSecond = MoneyPerSecondDrone;
         LastSession = System.DateTime.Now;
     }
 
@@ -775,7 +775,7 @@ public class GameController : MonoBehaviour
         if (pauseStatus)
         {
             // The stored rate only ratchets upward here because of the setter's max rule.
-            LastIncomePerSecond = field.CutsFromDronesPerSecond * CostPerGrass;
+            LastIncomePerSecond = MoneyPerSecondDrone;
             LastSession = System.DateTime.Now;
         }
         else
