@@ -32,27 +32,27 @@ public class DronesContainer : MonoBehaviour
             return null;
         }
 
-        Saw s = Instantiate(sawPrefab, transform);
-        s.transform.position = NewSawPosition;
-        s.Init(defaultSpeed);
-        drones.Add(s);
+        Saw drone = Instantiate(sawPrefab, transform);
+        drone.transform.position = NewSawPosition;
+        drone.Init(defaultSpeed);
+        drones.Add(drone);
 
-        return s;
+        return drone;
     }
 
     public void ClearAll() { drones.ForEach(x => { Destroy(x.gameObject); }); drones.Clear(); }
 
     public void SetDroneParameters(UpgradeType type, double value, bool create = true)
     {
-        Saw s = drones.Find(x => x.type == type);
-        if (s == null)
+        Saw drone = drones.Find(x => x.type == type);
+        if (drone == null)
         {
             if (create == false) { Debug.LogError($"[DronesContainer - SetDroneParameters] Drone {type} not created."); }
             else { CreateDrone(type, value); }
             return;
         }
 
-        s.Init(value);
+        drone.Init(value);
     }
     public void SetAllDronesParameters(double value) { drones.ForEach(x => { x.Init(value); }); }
 }

@@ -323,10 +323,10 @@ public class GameController : MonoBehaviour
         field.SetAllGrassesGrowSpeed(currentGrassGrowSpeed);
 
         var i = 0;
-        var lawDatas = datas.Where(x => x.upgradeObjectTypedData == UpgradeObjectType.Drone).ToArray();
-        while (i < lawDatas.Length)
+        var droneDatas = datas.Where(x => x.upgradeObjectTypedData == UpgradeObjectType.Drone).ToArray();
+        while (i < droneDatas.Length)
         {
-            var sawUpgradeData = lawDatas[i];
+            var sawUpgradeData = droneDatas[i];
             // Only drone upgrades bought at least once get a drone, built with the value for their
             // level.
             if (currentLevels[sawUpgradeData.upgradeTypedData] > 0)

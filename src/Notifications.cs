@@ -20,8 +20,8 @@ public class Notifications : MonoBehaviour
 
     private void Start()
     {
-        var goodMorningChannel = new GameNotificationChannel(ChannelId, "Idle Grass Cutter", "Generic notifications");
-        manager.Initialize(goodMorningChannel);
+        var channel = new GameNotificationChannel(ChannelId, "Idle Grass Cutter", "Generic notifications");
+        manager.Initialize(channel);
         
         // Clears anything left from the last session so reminders never fire while the game is
         // open.

@@ -37,9 +37,9 @@ public class ShopManager : MonoBehaviour, IStoreListener
         UnityPurchasing.Initialize(this, builder);
     }
 
-    public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
     {
-        ToastPlugin.ToastHelper.ShowToast("Purchase error: " + p.ToString().AddSpaces() + ".", true);
+        ToastPlugin.ToastHelper.ShowToast("Purchase error: " + reason.ToString().AddSpaces() + ".", true);
 
         IsPurchaseInProgress = false;
     }

@@ -171,13 +171,13 @@ Utilities.CoroutineUtils.LoopExecute(() =>
     {
             if (!videoLoaded)
             {
-                bool l = IsVideoLoaded;
-                if (l)
+                bool isLoaded = IsVideoLoaded;
+                if (isLoaded)
                 {
                     Debug.Log("[YumiSDKAdapter - VideoLoadedLoop] VideoLoaded Event");
                     VideoLoaded?.Invoke();
                 }
-                videoLoaded = l;
+                videoLoaded = isLoaded;
             }
     }, new WaitForSeconds(deltaVideoStateUpdate)));
     }
