@@ -42,5 +42,5 @@ public abstract class AdAdapter : MonoBehaviour
     public abstract void HideBanner();
     public abstract bool ShowInterstitial();
     public abstract bool ShowVideo();
-    public abstract void ShowDebagMenu();
+    public abstract void ShowDebugMenu();
 }

@@ -36,21 +36,21 @@ public class BigBangEffect : BonusEffect
         }
         timer += Time.deltaTime;
         timer = Mathf.Min(timer, effectTime);
-        float procentOfTime = timer / effectTime;
+        float percentOfTime = timer / effectTime;
         // fullLineTime is a fraction of effectTime, not seconds. With 0.5, the lines grow during
         // the first half and the sphere during the second.
-        if (procentOfTime <= fullLineTime) {
+        if (percentOfTime <= fullLineTime) {
             linesColliders.ForEach(x => {
-                x.localScale = x.localScale.SetX(Mathf.Lerp(0, linesSize, changeSizeCurve.Evaluate(procentOfTime / fullLineTime)));
+                x.localScale = x.localScale.SetX(Mathf.Lerp(0, linesSize, changeSizeCurve.Evaluate(percentOfTime / fullLineTime)));
             });
         } else {
             // The third particle system starts together with the sphere phase.
             if (!particles[2].gameObject.activeSelf) {
                 particles[2].gameObject.SetActive(true);
             }
-            sphereCollider.localScale = Vector3.one * Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate((procentOfTime - fullLineTime) / (1 - fullLineTime)));
+            sphereCollider.localScale = Vector3.one * Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate((percentOfTime - fullLineTime) / (1 - fullLineTime)));
         }
-        if (procentOfTime >= 1) {
+        if (percentOfTime >= 1) {
             Destroy(gameObject);
         }
     }

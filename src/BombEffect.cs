@@ -22,11 +22,11 @@ public class BombEffect : BonusEffect {
     void FixedUpdate() {
         timer += Time.deltaTime;
         timer = Mathf.Min(timer, effectTime);
-        float procentOfTime = timer / effectTime;
+        float percentOfTime = timer / effectTime;
         // The sphere grows from 0 to sphereSize along the curve over effectTime seconds, then the
         // clone is destroyed.
-        collider.localScale = Vector3.one * Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate(procentOfTime));
-        if (procentOfTime >= 1) {
+        collider.localScale = Vector3.one * Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate(percentOfTime));
+        if (percentOfTime >= 1) {
             Destroy(gameObject);
         }
     }

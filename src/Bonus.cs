@@ -45,9 +45,9 @@ public class Bonus : MonoBehaviour
         // Clamping keeps the curve input within 0..1, so the final scale is the curve's value at 1
         // just before destruction.
         timer = Mathf.Min(timer, lifeTime);
-        float procentOfLifeTime = timer / lifeTime;
-        transform.localScale = Vector3.one * sizeByLifetime.Evaluate(procentOfLifeTime);
-        if (procentOfLifeTime >= 1) {
+        float percentOfLifeTime = timer / lifeTime;
+        transform.localScale = Vector3.one * sizeByLifetime.Evaluate(percentOfLifeTime);
+        if (percentOfLifeTime >= 1) {
             Destroy(gameObject);
         }
     }

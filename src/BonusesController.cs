@@ -85,11 +85,11 @@ public class BonusesController : MonoBehaviour
         Spawn(prefabs[0], testSpawnPosition, upPower, sidePower);
     }
 
-    public void Spawn(BonusSettings curretnBonus, Vector3 position, float upPower, float sidePower) {
+    public void Spawn(BonusSettings currentBonus, Vector3 position, float upPower, float sidePower) {
         if (prefabs == null || (prefabs.Count < 1 && stageNumber == -1)) {
             return;
         }
-        var newBonus = Instantiate(curretnBonus.prefab);
+        var newBonus = Instantiate(currentBonus.prefab);
         // A random horizontal direction scaled by sidePower, plus upPower upward. For example,
         // sidePower 1 and upPower 5 give a launch speed of about 5.1.
         var angle = UnityEngine.Random.value * Mathf.PI * 2;

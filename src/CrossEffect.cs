@@ -24,13 +24,13 @@ public class CrossEffect : BonusEffect {
     void FixedUpdate() {
         timer += Time.deltaTime;
         timer = Mathf.Min(timer, effectTime);
-        float procentOfTime = timer / effectTime;
+        float percentOfTime = timer / effectTime;
         colliders.ForEach(x => {
             // Only the X scale of each arm changes, so the arms stretch along their own axis while
             // the other axes keep their prefab values.
-            x.localScale = x.localScale.SetX(Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate(procentOfTime)));
+            x.localScale = x.localScale.SetX(Mathf.Lerp(0, sphereSize, changeSizeCurve.Evaluate(percentOfTime)));
         });
-        if (procentOfTime >= 1) {
+        if (percentOfTime >= 1) {
             Destroy(gameObject);
         }
     }

@@ -559,21 +559,21 @@ public class GameController : MonoBehaviour
             // CurrentStage still holds the stage being left, because SetUpgradeLevel changes it
             // later.
             string analyticEvent = $"Stage{CurrentStage}_{type.ToString()}Upgrade";
-            Dictionary<string, string> parametrs = new Dictionary<string, string>();
-            parametrs.Add("levelNumber", (currentLevels[type]).ToString());
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            parameters.Add("levelNumber", (currentLevels[type]).ToString());
             List<AnalyticsController.AnalyticType> types = new List<AnalyticsController.AnalyticType>();
             types.Add(AnalyticsController.AnalyticType.Flurry);
             types.Add(AnalyticsController.AnalyticType.FB);
             types.Add(AnalyticsController.AnalyticType.GA);
             types.Add(AnalyticsController.AnalyticType.AppsFlyer);
-            AnalyticsController.LogEventWithParameters(analyticEvent, parametrs, types);
+            AnalyticsController.LogEventWithParameters(analyticEvent, parameters, types);
         }
         else
         {
             string analyticEvent = $"Stage{CurrentStage}_{type.ToString()}Upgrade";
-            Dictionary<string, string> parametrs = new Dictionary<string, string>();
-            parametrs.Add("levelNumber", (currentLevels[type]).ToString());
-            AnalyticsController.LogEventWithParameters(analyticEvent, parametrs);
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            parameters.Add("levelNumber", (currentLevels[type]).ToString());
+            AnalyticsController.LogEventWithParameters(analyticEvent, parameters);
         }
 
         SetUpgradeLevel(type, currentLevels[type]);
@@ -723,10 +723,10 @@ public class GameController : MonoBehaviour
         MoneyTransaction(MoneyTransactionType.LevelIncome, value);
         
         string analyticLevel = $"Stage{CurrentStage}_LevelUp";
-        Dictionary<string, string> parametrs = new Dictionary<string, string>();
-        parametrs.Add("levelNumber", (level.CurrentLevel).ToString());
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("levelNumber", (level.CurrentLevel).ToString());
 
-        AnalyticsController.LogEventWithParameters(analyticLevel, parametrs);
+        AnalyticsController.LogEventWithParameters(analyticLevel, parameters);
 
         if (CurrentStage == 0)
         {

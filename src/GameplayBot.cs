@@ -245,11 +245,11 @@ public class GameplayBot : MonoBehaviour
 		currentRecordingLevelData.values = new List<double>();
 
 		levelIncome = 0;
-		StartCoroutine(Utilities.CoroutineUtils.Delay(levelTimeInterval, RecodingLevel));
+		StartCoroutine(Utilities.CoroutineUtils.Delay(levelTimeInterval, RecordLevel));
 	}
 
 	// Записывает уровень
-	private void RecodingLevel()
+	private void RecordLevel()
 	{
 		if (currentRecordingLevelData == null)
 		{
@@ -284,7 +284,7 @@ public class GameplayBot : MonoBehaviour
 			gc.MoneyTransaction(MoneyTransactionType.LevelIncome,level_value);
 
 			levelIncome = 0;
-			StartCoroutine(Utilities.CoroutineUtils.Delay(levelTimeInterval, RecodingLevel));
+			StartCoroutine(Utilities.CoroutineUtils.Delay(levelTimeInterval, RecordLevel));
 		}
 		else
 		{

@@ -110,7 +110,7 @@ public class Grass : MonoBehaviour
 
     public void VisualDestroy()
     {
-        MonoSingleton<GrassFieldParticleController>.Instance.SpawnDestoyGrassParticle(destroyParticleName, transform.position, 10, particleColor);
+        MonoSingleton<GrassFieldParticleController>.Instance.SpawnDestroyGrassParticle(destroyParticleName, transform.position, 10, particleColor);
     }
 
     private void OnTriggerEnter(Collider other)

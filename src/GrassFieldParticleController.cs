@@ -23,12 +23,12 @@ public class GrassFieldParticleController : MonoSingleton<GrassFieldParticleCont
         return data.DefaultParticles.Find(x => x.system.gameObject.name == id).system;
     }
 
-    public void SpawnDestoyGrassParticle(string particleSystemID, Vector3 point, int amount)
+    public void SpawnDestroyGrassParticle(string particleSystemID, Vector3 point, int amount)
     {
-        SpawnDestoyGrassParticle(particleSystemID, point, amount, Color.clear);
+        SpawnDestroyGrassParticle(particleSystemID, point, amount, Color.clear);
     }
     
-    public void SpawnDestoyGrassParticle(string particleSystemID, Vector3 point, int amount, Color color)
+    public void SpawnDestroyGrassParticle(string particleSystemID, Vector3 point, int amount, Color color)
     {
         ParticleContainer container;
         if (currentFieldParticles.ContainsKey(particleSystemID))

@@ -54,7 +54,7 @@ public class GrowBuster : MonoBehaviour
     private bool IsActive => startTime != default || PlayerPrefs.HasKey(saveKey);
 
     private DateTime startTime;
-    private float lastShowTime, starShowTime, nextShowDelay;
+    private float lastShowTime, startShowTime, nextShowDelay;
     private float currentTimeAction;
     private float activateID;
 
@@ -108,7 +108,7 @@ public class GrowBuster : MonoBehaviour
                     State = StateType.Hide;
                     break;
                 case StateType.Show:
-                    starShowTime = Time.time;
+                    startShowTime = Time.time;
                     rect.anchoredPosition = rect.anchoredPosition.SetX(xShow);
                     break;
             }
@@ -155,10 +155,10 @@ public class GrowBuster : MonoBehaviour
             case StateType.Show:
                 // Fill runs from 0 to 1 over showTime, so with showTime 10, 5 seconds in gives
                 // 0.5. The tab stays while the window is open.
-                float f = (Time.time - starShowTime) / showTime;
-                f = Mathf.Min(f, 1);
-                viewProgressMask.fillAmount = f;
-                if (f >= 1f && !window.IsShow)
+                float fill = (Time.time - startShowTime) / showTime;
+                fill = Mathf.Min(fill, 1);
+                viewProgressMask.fillAmount = fill;
+                if (fill >= 1f && !window.IsShow)
                     State = StateType.Hide;
                 break;
             case StateType.Active:

@@ -243,7 +243,7 @@ Utilities.CoroutineUtils.LoopExecute(() =>
         }
     }
     private Coroutine videoLoadCheckCoroutine;
-    public override void ShowDebagMenu()
+    public override void ShowDebugMenu()
     {
         if (debugCenter == null) debugCenter = new YumiDebugCenter();
         debugCenter.PresentYumiMediationDebugCenter(BannerPlacementId, InterstitialsPlacementId, RewardedVideoPlacementId, "", ChannelId, GameVersionId);

@@ -15,7 +15,7 @@ namespace Game.Advertisement
 
         private static readonly float interstitialDelay = 60f;
         private static readonly float interstitialFirstDelay = 30f;
-        private static readonly float minIntertitialDeleyBeforeVideo = 10f;
+        private static readonly float minInterstitialDelayBeforeVideo = 10f;
 
         private static float timeStopID;
         private static DateTime startTimeZero;
@@ -152,8 +152,8 @@ namespace Game.Advertisement
             {
                 // After a rewarded video, the next interstitial waits at least 10 s. For example,
                 // if one was due in 3 s, it moves to 10 s from now.
-                if (nextInterstitialTime - Time.time < minIntertitialDeleyBeforeVideo)
-                    nextInterstitialTime = Time.time + minIntertitialDeleyBeforeVideo;
+                if (nextInterstitialTime - Time.time < minInterstitialDelayBeforeVideo)
+                    nextInterstitialTime = Time.time + minInterstitialDelayBeforeVideo;
                 Instance?.StartCoroutine(CoroutineUtils.ExecuteAfter(PlayGame));
 
                 // This is raised on every close with false, including after VideoRewarded has
@@ -236,7 +236,7 @@ namespace Game.Advertisement
             AnalyticsController.LogEvent("noAndsPurchaseComplete");
         }
 
-        // Debag menu
-        public static void CallDebugMode() { Adapter.ShowDebagMenu(); }
+        // Debug menu
+        public static void CallDebugMode() { Adapter.ShowDebugMenu(); }
     }
 }
