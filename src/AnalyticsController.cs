@@ -171,8 +171,7 @@ public class AnalyticsController : MonoSingleton<AnalyticsController> {
 			// parameter name. Values that are not numeric are sent as 0; for example,
 			// {"score":"12"} on "level_end" gives "level:end:score" with value 12.
 			parameters.Keys.ToList().ForEach(x => {
-				float value = 0;
-				GameAnalyticsSDK.GameAnalytics.NewDesignEvent(key.Replace("_", ":") + ":" + x, float.TryParse(parameters[x], out value) ? value : 0);
+				GameAnalyticsSDK.GameAnalytics.NewDesignEvent(key.Replace("_", ":") + ":" + x, float.TryParse(parameters[x], out var value) ? value : 0);
 			});
 		}
 

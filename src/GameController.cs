@@ -269,7 +269,7 @@ public class GameController : MonoBehaviour
                     {
                         if (plants.Count < 2)
                         {
-                            Debug.LogError($"[GameController - Start] Not enough plants. Plants less then {2}");
+                            Debug.LogError("[GameController - Start] Not enough plants. Plants less then 2");
                             return;
                         }
 
@@ -283,7 +283,7 @@ public class GameController : MonoBehaviour
                     {
                         if (plants.Count < 3)
                         {
-                            Debug.LogError($"[GameController - Start] Not enough plants. Plants less then {3}");
+                            Debug.LogError("[GameController - Start] Not enough plants. Plants less then 3");
                             return;
                         }
 
@@ -297,7 +297,7 @@ public class GameController : MonoBehaviour
                     {
                         if (plants.Count < 4)
                         {
-                            Debug.LogError($"[GameController - Start] Not enough plants. Plants less then {4}");
+                            Debug.LogError("[GameController - Start] Not enough plants. Plants less then 4");
                             return;
                         }
 
@@ -627,7 +627,7 @@ public class GameController : MonoBehaviour
                         {
                             if (plants.Count < 2)
                             {
-                                Debug.LogError($"[GameController - SetUpgradeLevel] Not enough plants. Plants less then {2}");
+                                Debug.LogError("[GameController - SetUpgradeLevel] Not enough plants. Plants less then 2");
                                 break;
                             }
                             currentGrassPrefabIndex = 1;
@@ -646,7 +646,7 @@ public class GameController : MonoBehaviour
                         {
                             if (plants.Count < 3)
                             {
-                                Debug.LogError($"[GameController - SetUpgradeLevel] Not enough plants. Plants less then {3}");
+                                Debug.LogError("[GameController - SetUpgradeLevel] Not enough plants. Plants less then 3");
                                 break;
                             }
                             currentGrassPrefabIndex = 2;
@@ -665,7 +665,7 @@ public class GameController : MonoBehaviour
                         {
                             if (plants.Count < 4)
                             {
-                                Debug.LogError($"[GameController - SetUpgradeLevel] Not enough plants. Plants less then {4}");
+                                Debug.LogError("[GameController - SetUpgradeLevel] Not enough plants. Plants less then 4");
                                 break;
                             }
                             currentGrassPrefabIndex = 3;

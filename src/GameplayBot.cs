@@ -153,9 +153,7 @@ public class GameplayBot : MonoBehaviour
 		{
 			float delta = Time.time - lastMPSTime;
 
-			double cutPerSec = field.CutsFromDronesPerSecond * gc.CostPerGrass;
-
-			mps?.AddPoint(cutPerSec);
+			mps?.AddPoint(field.CutsFromDronesPerSecond * gc.CostPerGrass);
 			float cutsPerSecond = field.CutsFromDronesPerSecond;
 
 			times.Add(cutsPerSecond);

@@ -17,7 +17,7 @@ public class GrassField : MonoBehaviour
     [SerializeField] private Vector2 offset;
     [SerializeField] private bool randomAngle;
     [SerializeField] private LayerMask groundLayer;
-    [HeaderAttribute("Player Cut Settings")]
+    [Header("Player Cut Settings")]
     [SerializeField] private float sphereSize = 1;
 
     [SerializeField] private bool CheckUpdateGrassColor = false;

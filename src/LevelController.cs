@@ -151,7 +151,7 @@ public class LevelController : MonoBehaviour
                 // Percent mode prints the curved fill, e.g. 0.5 curved to 0.6 shows "60/100", not
                 // the raw ratio.
                 progressText.text = showProgressTextInPercent
-                    ? $"{(int)(fillAmount * 100)}/{100}"
+                    ? $"{(int)(fillAmount * 100)}/100"
                     : $"{AbbrevationUtility.AbbreviateNumber(currentValue)}/{AbbrevationUtility.AbbreviateNumber(currentMaxValue)}";
             }
 
