@@ -1,4 +1,5 @@
-// Jobs 8-16 (see ../shared/jobs.md), run in the player's scene, and the rules they rest on.
+// Bonuses, boosters, flying money, offline income, the rating prompt, ads, the no-ads purchase and reminders,
+// run in the player's scene, and the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +9,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-public class SideJobTests
+public class BonusAndAdTests
 {
     private static readonly Action SecondStart = () =>
     {

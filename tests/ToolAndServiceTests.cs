@@ -1,4 +1,5 @@
-// Jobs 17-23 and 27 (see ../shared/jobs.md), run in the player's scene, and the rules they rest on.
+// Sounds, analytics, cheats, the gameplay bot, the upgrade table generator, screenshots, web pages and the
+// inspector test buttons, run in the player's scene, and the rules they rest on.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,7 +7,7 @@ using UI.ListItems;
 using UnityEngine;
 using Xunit;
 
-public class OtherJobTests
+public class ToolAndServiceTests
 {
     [Fact]
     public void ASoundButtonPlaysItsSoundAndTheAmbientSoundLoops()

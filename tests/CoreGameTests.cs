@@ -1,11 +1,12 @@
-// Jobs 1-7 and 24-26 (see ../shared/jobs.md), run in the player's scene, and the rules they rest on.
+// Starting, cutting, the tutorial, upgrades, drones, levels, new fields, grass colours, the money display and the
+// spinning decoration, run in the player's scene, and the rules they rest on.
 using System.Linq;
 using UI.ListItems;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class CoreJobTests
+public class CoreGameTests
 {
     [Fact]
     public void StartShowsTheFieldLabelsCostsAndAmbientSoundFramedOnScreen()
